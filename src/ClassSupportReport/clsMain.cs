@@ -33,6 +33,9 @@ namespace ClassSupportReport
 
 				report.DoHelpCommand(noparms);
 			}
+
+			if(report.Log != null)
+				report.Log.CloseLog();
 		}
 
 		//////////////////////////////////////////////////////////////////////
@@ -139,7 +142,7 @@ namespace ClassSupportReport
 			{
 				bool bAppend = false;
 
-				if(tmp != null)
+				if(tmp != null && tmp.Length > 0)
 				{
 					// make sure the log file we are to use exists
 					FileInfo fiLogPath = new FileInfo(tmp.GetValue(0).ToString());
@@ -189,7 +192,7 @@ namespace ClassSupportReport
 
 			if(this.CP.GetCommamd("allbmpids", out tmp) == 0)
 			{
-				if(tmp != null)
+				if(tmp != null && tmp.Length > 0)
 				{
 					// Make sure input file exists
 					FileInfo fiPath = new FileInfo(tmp.GetValue(0).ToString());
@@ -224,7 +227,7 @@ namespace ClassSupportReport
 
 			if(this.CP.GetCommamd("devrpt", out tmp) == 0)
 			{
-				if(tmp != null)
+				if(tmp != null && tmp.Length > 0)
 				{
 					// Make sure input file exists
 					FileInfo fiPath = new FileInfo(tmp.GetValue(0).ToString());
@@ -258,7 +261,7 @@ namespace ClassSupportReport
 
 			if(this.CP.GetCommamd("outfile", out tmp) == 0)
 			{
-				if(tmp != null)
+				if(tmp != null && tmp.Length > 0)
 				{
 					// Make sure the output directory exists
 					FileInfo fiPath = new FileInfo(tmp.GetValue(0).ToString());
