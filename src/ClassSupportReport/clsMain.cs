@@ -108,14 +108,14 @@ namespace ClassSupportReport
 			Array tmp = null;
 
 			// Do a check for the special report bot case
-			if(this.CP.GetCommamd("rb", out tmp) == 0)
+			if(this.CP.GetCommand("rb", out tmp) == 0)
 			{
 				this._fromReportBot = true;
 			}
 
 			// Handle help first
-			if((this.CP.GetCommamd("help", out tmp) == 0) ||
-				(this.CP.GetCommamd("h", out tmp) == 0))
+			if((this.CP.GetCommand("help", out tmp) == 0) ||
+				(this.CP.GetCommand("h", out tmp) == 0))
 			{
 				// Display help and THEN return because
 				// we don't want to do anything else
@@ -123,22 +123,22 @@ namespace ClassSupportReport
 				return;
 			}
 
-			if(this.CP.GetCommamd("verbose", out tmp) == 0 ||
-				(this.CP.GetCommamd("v", out tmp) == 0))
+			if(this.CP.GetCommand("verbose", out tmp) == 0 ||
+				(this.CP.GetCommand("v", out tmp) == 0))
 			{
 				// Enable verbose output
 				this.VerboseMode = true;
 			}
 
-			if(this.CP.GetCommamd("silent", out tmp) == 0 ||
-				(this.CP.GetCommamd("s", out tmp) == 0))
+			if(this.CP.GetCommand("silent", out tmp) == 0 ||
+				(this.CP.GetCommand("s", out tmp) == 0))
 			{
 				// Enable silent output - NO output
 				this.SilentMode = true;
 			}
 
 			// Now check for logging
-			if(this.CP.GetCommamd("log", out tmp) == 0)
+			if(this.CP.GetCommand("log", out tmp) == 0)
 			{
 				bool bAppend = false;
 
@@ -190,7 +190,7 @@ namespace ClassSupportReport
 			// any missing parameters
 			opts = new Options();
 
-			if(this.CP.GetCommamd("allbmpids", out tmp) == 0)
+			if(this.CP.GetCommand("allbmpids", out tmp) == 0)
 			{
 				if(tmp != null && tmp.Length > 0)
 				{
@@ -225,7 +225,7 @@ namespace ClassSupportReport
 				throw missingAllBmpids;
 			}
 
-			if(this.CP.GetCommamd("devrpt", out tmp) == 0)
+			if(this.CP.GetCommand("devrpt", out tmp) == 0)
 			{
 				if(tmp != null && tmp.Length > 0)
 				{
@@ -259,7 +259,7 @@ namespace ClassSupportReport
 				throw missingDevRpt;
 			}
 
-			if(this.CP.GetCommamd("outfile", out tmp) == 0)
+			if(this.CP.GetCommand("outfile", out tmp) == 0)
 			{
 				if(tmp != null && tmp.Length > 0)
 				{

@@ -47,11 +47,11 @@ namespace WelvoFen
 			catch{}
 		}
 
-		// use GetCommamd like this:  int GetCommamd(string cmd, out System.Array parms);
+		// use GetCommand like this:  int GetCommand(string cmd, out System.Array parms);
 		// returns:  returns non-zero if the command was not found
 		// cmd:  the command that you would like args for
 		// parms:  the arguments array for the command, e.g. -objects A,B,C
-		public int GetCommamd(string cmd, out System.Array parms)
+		public int GetCommand(string cmd, out System.Array parms)
 		{
 			parms = (Array)commands[cmd];
 			if(parms == null)
