@@ -286,12 +286,12 @@ namespace ClassSupportReport
 			try
 			{
 
-				PythonLogicPort(opts);
+				GenerateClassSupportReport(opts);
 			}
 			catch (Exception ex)
 			{
-				System.Exception fileSpec = new Exception("Error: " + ex.Message);
-				throw fileSpec;
+				System.Exception reportError = new Exception("Error: " + ex.Message);
+				throw reportError;
 			}
 		}
 
@@ -415,7 +415,7 @@ namespace ClassSupportReport
 			}
 		}
 
-		private void PythonLogicPort(Options opts)
+		private void GenerateClassSupportReport(Options opts)
 		{
 
 			Hashtable supported = new Hashtable();
@@ -469,7 +469,7 @@ namespace ClassSupportReport
 
 				foreach(XmlNode bmpInfo in packageXML.GetElementsByTagName("BMPINFO"))
 				{
-					foreach(XmlNode family in packageXML.GetElementsByTagName("BrewHeaderDataList"))
+					foreach(XmlNode headerDataList in packageXML.GetElementsByTagName("BrewHeaderDataList"))
 					{
 						foreach(XmlNode classInfo in packageXML.GetElementsByTagName("BMPId"))
 						{
@@ -492,16 +492,16 @@ namespace ClassSupportReport
 				packageXML = null;
 			}
 
-			XmlDocument allBmpIDStr = new XmlDocument();
-			allBmpIDStr.XmlResolver = null;
-			allBmpIDStr.Load(opts.all_bmp_ids);
+			XmlDocument allBmpIDsXML = new XmlDocument();
+			allBmpIDsXML.XmlResolver = null;
+			allBmpIDsXML.Load(opts.all_bmp_ids);
 			Log.WriteLine("Parsing " + opts.all_bmp_ids, true);
 
-			foreach(XmlNode allBmpIdDoc in allBmpIDStr.GetElementsByTagName("BMPIDs"))
+			foreach(XmlNode allBmpIdDoc in allBmpIDsXML.GetElementsByTagName("BMPIDs"))
 			{
-				foreach(XmlNode allBmpId in allBmpIDStr.GetElementsByTagName("classes"))
+				foreach(XmlNode classList in allBmpIDsXML.GetElementsByTagName("classes"))
 				{
-					foreach(XmlNode bmpClass in allBmpIDStr.GetElementsByTagName("class"))
+					foreach(XmlNode bmpClass in allBmpIDsXML.GetElementsByTagName("class"))
 					{
 						string fam = bmpClass.Attributes.GetNamedItem("family").Value;
 						string subfam = bmpClass.Attributes.GetNamedItem("subfamily").Value;
@@ -561,7 +561,7 @@ namespace ClassSupportReport
 			}
 
 
-			allBmpIDStr = null;
+			allBmpIDsXML = null;
 
 			Log.WriteLine("Creating Class Support Report docs...", true);
 
@@ -614,22 +614,22 @@ namespace ClassSupportReport
 			foreach(string dictKey in bmpKeys)
 			{
 				ArrayList supportedClasses = supported[dictKey] as ArrayList;
-				ArrayList unsupportedClasses = unverified[dictKey] as ArrayList;
+				ArrayList unverifiedClasses = unverified[dictKey] as ArrayList;
 
 				int supportedIDCount = 0;
 
 				if(supportedClasses!=null)
 					supportedIDCount = supportedClasses.Count;
 
-				int unsupportedIDCount = 0;
+				int unverifiedIDCount = 0;
 
-				if(unsupportedClasses!=null)
-					unsupportedIDCount = unsupportedClasses.Count;
+				if(unverifiedClasses!=null)
+					unverifiedIDCount = unverifiedClasses.Count;
 
 				int highestrowcount = supportedIDCount;
 
-				if(highestrowcount < unsupportedIDCount)
-					highestrowcount = unsupportedIDCount;
+				if(highestrowcount < unverifiedIDCount)
+					highestrowcount = unverifiedIDCount;
 
 				string[] famNsubfam = dictKey.Split(',');
 				string line = famNsubfam[0] + "," + famNsubfam[1];
@@ -646,8 +646,8 @@ namespace ClassSupportReport
 					else
 						line+=",";
 
-					if(i<unsupportedIDCount)
-						line+=",,"+unsupportedClasses[i].ToString();
+					if(i<unverifiedIDCount)
+						line+=",,"+unverifiedClasses[i].ToString();
 					else
 						line+=",,";
 
