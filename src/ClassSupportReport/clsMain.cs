@@ -572,8 +572,6 @@ namespace ClassSupportReport
 			Microsoft.Office.Interop.Word.Documents docs = app.Documents;
 
 			object missing = Missing.Value;
-			object objFont = "Arial";
-			object objFontSize = 8f;
 
 			Microsoft.Office.Interop.Word.Document doc = docs.Add(ref missing,
 				ref missing, ref missing, ref missing);
@@ -584,8 +582,8 @@ namespace ClassSupportReport
 			doc.PageSetup.BottomMargin = 20;
 			doc.PageSetup.RightMargin = 20;
 
-			doc.Content.Font.Name = (String)objFont;
-			doc.Content.Font.Size = (Single)objFontSize;
+			doc.Content.Font.Name = "Arial";
+			doc.Content.Font.Size = 8f;
 			doc.Content.Font.Bold = 1;
 
 			doc.Content.Paragraphs.TabStops.Add(100, ref missing, ref missing);
@@ -595,11 +593,11 @@ namespace ClassSupportReport
 
 			bmpKeys.Sort();
 
-			Microsoft.Office.Interop.Word.Selection selection = app.Selection as Selection;
+			Microsoft.Office.Interop.Word.Selection selection = app.Selection;
 			string header = "Family\tSubfamily\tSupported Classes\tUnsupported Classes\tUnverified Classes";
 
 			selection.InsertAfter(header);
-			Microsoft.Office.Interop.Word.Range	 range = selection.Range as Range;
+			Microsoft.Office.Interop.Word.Range	 range = selection.Range;
 			range.Select();
 
 			Table supportedTable = selection.ConvertToTable("\t", missing, missing, missing
@@ -607,7 +605,7 @@ namespace ClassSupportReport
 				, missing, missing, missing, missing, missing, missing, missing, 0
 				, missing);
 
-			supportedTable.AutoFormat(3, missing, missing, missing, missing, missing, true, missing
+			supportedTable.AutoFormat(WdTableFormat.wdTableFormatSimple3, missing, missing, missing, missing, missing, true, missing
 				, true, missing);
 
 
@@ -680,7 +678,7 @@ namespace ClassSupportReport
 					autofit, autoFitBehavior, defaultTableBehavior);
 
 
-				object format = 3;
+				object format = WdTableFormat.wdTableFormatSimple3;
 				object formatLastRow = true;
 				object formatLastColumn = true;
 
@@ -699,7 +697,7 @@ namespace ClassSupportReport
 			{
 				object strNewName = opts.class_support.Replace(".csv",".doc");
 
-				((Microsoft.Office.Interop.Word.Document)doc).SaveAs(ref strNewName, ref missing,
+				doc.SaveAs(ref strNewName, ref missing,
 					ref missing, ref missing, ref missing, ref missing, ref missing, ref missing,
 					ref missing, ref missing, ref missing, ref missing, ref missing, ref missing,
 					ref missing);
